@@ -130,11 +130,13 @@ namespace Feature_Manager
             try
             {
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", strSQL_where))
+                using (ManagementObjectCollection results = searcher.Get())
                 {
                     // The first result is enough; the method returns on it without reading the
                     // rest.
-                    foreach (ManagementObject service in searcher.Get())
+                    foreach (ManagementObject service in results)
                     {
+                        service.Dispose();
                         return true;
                     }
                 }
