@@ -86,8 +86,7 @@ namespace Feature_Manager
             // isNewEC is true only for a WMI2 major version above 1.
             isNewEC = NativeNamedPipeClient.WMI2.WmiMajorVersion > 1;
 
-            string hookName = Environment.UserName;
-            HookName = App.CleanInput(hookName);
+            HookName = App.CleanInput(Environment.UserName);
             if (string.IsNullOrWhiteSpace(HookName))
                 HookName = "FW_CH";
             
@@ -95,14 +94,14 @@ namespace Feature_Manager
             ProcessStartInfo serviceInfo = new ProcessStartInfo();
             
             int inExit = -1;
-            bool inDBTimeOut = false;
+            bool inServiceTimeOut = false;
             string serviceFull = System.Windows.Forms.Application.StartupPath + "\\Feature Manager Service.exe";
             serviceInfo.FileName = serviceFull;
             serviceInfo.Arguments = "/disable";
 
             // The service executable is started through the helper with /disable before the
             // elevation check, so this runs on both paths.
-            string serviceResult = NativeNamedPipeClient.RunExecutableByService(serviceInfo, out inExit, out inDBTimeOut);
+            NativeNamedPipeClient.RunExecutableByService(serviceInfo, out inExit, out inServiceTimeOut);
 
             #endregion
 
@@ -116,7 +115,7 @@ namespace Feature_Manager
                 // argument, and then this unelevated copy exits.
                 startInfo.FileName = args[0];
                 startInfo.Arguments = HookName;
-                string jobPath = NativeNamedPipeClient.RunExecutableByService(startInfo, out inReturn, out inTimeOut);
+                NativeNamedPipeClient.RunExecutableByService(startInfo, out inReturn, out inTimeOut);
                 Shutdown();
             }
             else
