@@ -97,7 +97,7 @@ namespace Feature_Manager
         private void button_Click(object sender, RoutedEventArgs e)
         {
             // Only btn_OK gives true. Cancel, or closing the window any other way, leaves false.
-            returnValue = ((System.Windows.Controls.Button)sender).Name == "btn_OK" ? true : false;
+            returnValue = ((System.Windows.Controls.Button)sender).Name == "btn_OK";
             Close();
         }
         private void loadCurrentXMLFile()
