@@ -95,8 +95,7 @@ namespace Feature_Manager
             
             int inExit = -1;
             bool inServiceTimeOut = false;
-            string serviceFull = System.Windows.Forms.Application.StartupPath + "\\Feature Manager Service.exe";
-            serviceInfo.FileName = serviceFull;
+            serviceInfo.FileName = System.Windows.Forms.Application.StartupPath + "\\Feature Manager Service.exe";
             serviceInfo.Arguments = "/disable";
 
             // The service executable is started through the helper with /disable before the
